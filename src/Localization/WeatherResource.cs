@@ -1,0 +1,3 @@
+namespace Zalvotia.Ics.Weather.Localization;
+
+public class WeatherResource;
