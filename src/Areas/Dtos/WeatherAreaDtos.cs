@@ -1,4 +1,3 @@
-using System;
 using Volo.Abp.Application.Dtos;
 
 namespace Zalvotia.Ics.Weather.Areas.Dtos;

@@ -1,4 +1,3 @@
-using System;
 using Volo.Abp.Application.Dtos;
 
 namespace Zalvotia.Ics.Weather.Records.Dtos;
@@ -39,9 +38,6 @@ public class WeatherTideRecordRequestDto : PagedAndSortedResultRequestDto
 
 public class WeatherWarningRecordPagedAndSortedResultRequestDto : PagedAndSortedResultRequestDto
 {
-    /// <summary>
-    /// 1: 台风预警 (1001)；2: 其他预警
-    /// </summary>
     public int? TyphoonType { get; set; }
     public DateTime? StartTime { get; set; }
     public DateTime? EndTime { get; set; }
