@@ -64,7 +64,7 @@ namespace Volo.Abp.Application.Services
         protected Task CheckPolicyAsync(string policyName) =>
             string.IsNullOrEmpty(policyName) || Thread.CurrentPrincipal?.IsInRole(policyName) == true
                 ? Task.CompletedTask
-                : throw new AbpAuthorizationException(policyName + " is not granted");
+                : throw new AbpAuthorizationException(policyName);
     }
 
     public abstract class ReadOnlyAppService<TEntity, TEntityDto, TKey, TGetListInput>(IRepository<TEntity, TKey> repository)
@@ -128,7 +128,7 @@ namespace Volo.Abp.Application.Services
 
 namespace Volo.Abp.Application
 {
-    // Microsoft's container injects no properties, so application services use the root provider.
+    // No property injection here: application services use the root provider.
     public class AbpDddApplicationModule : AbpModule
     {
         public override void OnApplicationInitialization(ApplicationInitializationContext context) =>

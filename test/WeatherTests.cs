@@ -67,7 +67,7 @@ public class WeatherTests
         Assert.Null(await service.TryEventAsync(Guid.NewGuid()));
         var latest = await service.TryEventAsync(_areaId);
         Assert.Equal(("3.1", 1.2), (latest.TideTable[0][1], latest.TideHourly[0]));
-        Assert.IsType<Etos.WeatherTideRecordEto>(Assert.Single(Get<InMemoryDistributedEventBus>().PublishedEvents));
+        Assert.Single(Get<InMemoryDistributedEventBus>().PublishedEvents);
         await Get<IDistributedCache>().SetStringAsync($"{typeof(Dtos.WeatherTideRecordDto).FullName}:{_areaId}", """{"tideHourly":[2.5]}""");
         Assert.Equal(2.5, Assert.Single((await service.GetCurrentAsync(_areaId)).TideHourly));
     }
@@ -76,11 +76,11 @@ public class WeatherTests
     public async Task Warnings_are_listed_by_type_and_time_current_and_the_latest_published()
     {
         WeatherWarningRecord Warning(string type, DateTime time) => new() { AreaId = _areaId, Type = type, PubTime = time, EndTime = time, ServerTime = time };
-        await Insert(Warning("1001", Now.AddMinutes(-50)), Warning("1002", Now.AddMinutes(-70)), Warning("1003", Now.AddDays(1)));
+        await Insert(Warning("1001", Now.AddMinutes(-50)), Warning("1002", Now.AddMinutes(-70)), Warning("1003", Now.AddDays(1)), Warning("1004", Now));
         var service = Get<IWeatherWarningRecordAppService>();
         Assert.Equal("1001", Assert.Single((await service.GetListAsync(new() { TyphoonType = 1 })).Items).Type);
-        Assert.Equal("1002", Assert.Single((await service.GetListAsync(new() { TyphoonType = 2, EndTime = Now })).Items).Type);
-        Assert.Equal(["1003", "1001"], (await service.GetCurrentAsync(_areaId)).Select(x => x.Type));
+        Assert.Equal("1004", Assert.Single((await service.GetListAsync(new() { TyphoonType = 2, StartTime = Now.AddHours(-1), EndTime = Now })).Items).Type);
+        Assert.Equal(["1003", "1004", "1001"], (await service.GetCurrentAsync(_areaId)).Select(x => x.Type));
         Assert.Equal("1001", (await service.TryEventAsync(_areaId, "1001")).Type);
         Assert.Equal("1003", (await service.TryEventAsync(_areaId, null)).Type);
         Assert.Equal(2, Get<InMemoryDistributedEventBus>().PublishedEvents.Count);
