@@ -128,7 +128,6 @@ namespace Volo.Abp.Application.Services
 
 namespace Volo.Abp.Application
 {
-    // No property injection here: application services use the root provider.
     public class AbpDddApplicationModule : AbpModule
     {
         public override void OnApplicationInitialization(ApplicationInitializationContext context) =>

@@ -52,8 +52,7 @@ public class WeatherTests
     public async Task Now_records_are_listed_within_the_time_window()
     {
         await Insert(new WeatherNowRecord { ObsTime = Now }, new() { ObsTime = Now.AddDays(-1) }, new() { ObsTime = Now.AddDays(1) });
-        var listed = await Get<IWeatherNowRecordAppService>().GetListAsync(new() { StartTime = Now, EndTime = Now });
-        Assert.Equal(Now, Assert.Single(listed.Items).ObsTime);
+        Assert.Equal(Now, Assert.Single((await Get<IWeatherNowRecordAppService>().GetListAsync(new() { StartTime = Now, EndTime = Now })).Items).ObsTime);
     }
 
     [Fact]
@@ -70,6 +69,7 @@ public class WeatherTests
         Assert.Single(Get<InMemoryDistributedEventBus>().PublishedEvents);
         await Get<IDistributedCache>().SetStringAsync($"{typeof(Dtos.WeatherTideRecordDto).FullName}:{_areaId}", """{"tideHourly":[2.5]}""");
         Assert.Equal(2.5, Assert.Single((await service.GetCurrentAsync(_areaId)).TideHourly));
+        SignIn(); await Assert.ThrowsAsync<AbpAuthorizationException>(() => service.TryEventAsync(_areaId));
     }
 
     [Fact]
@@ -84,5 +84,6 @@ public class WeatherTests
         Assert.Equal("1001", (await service.TryEventAsync(_areaId, "1001")).Type);
         Assert.Equal("1003", (await service.TryEventAsync(_areaId, null)).Type);
         Assert.Equal(2, Get<InMemoryDistributedEventBus>().PublishedEvents.Count);
+        SignIn(); await Assert.ThrowsAsync<AbpAuthorizationException>(() => service.TryEventAsync(_areaId, null));
     }
 }

@@ -55,6 +55,7 @@ public class WeatherTideRecordAppService :
 
     public async Task<WeatherTideRecordDto> TryEventAsync(Guid areaId)
     {
+        await CheckPolicyAsync(GetPolicyName);
         using (DataFilter.Disable<IMultiTenant>())//过滤多租间
         {
             var first = await _repository.GetQueryableAsync();

@@ -76,6 +76,7 @@ namespace Zalvotia.Ics.Weather.Records
         /// <returns>最新的气象预警记录</returns>
         public async Task<WeatherWarningRecordDto> TryEventAsync(Guid areaId, string type)
         {
+            await CheckPolicyAsync(GetPolicyName);
             using (DataFilter.Disable<IMultiTenant>())
             {
                 var queryable = (await _repository.GetQueryableAsync()).Where(x=>x.AreaId == areaId).WhereIf(!string.IsNullOrEmpty(type), x => x.Type == type).OrderByDescending(x => x.ServerTime);
