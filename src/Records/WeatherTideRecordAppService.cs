@@ -58,8 +58,8 @@ public class WeatherTideRecordAppService :
         await CheckPolicyAsync(GetPolicyName);
         using (DataFilter.Disable<IMultiTenant>())//过滤多租间
         {
-            var first = await _repository.GetQueryableAsync();
-            var entity = await _repository.AsyncExecuter.FirstOrDefaultAsync(first.Where(x => x.AreaId == areaId).OrderByDescending(x => x.ServerTime));
+            var query = await _repository.GetQueryableAsync();
+            var entity = await _repository.AsyncExecuter.FirstOrDefaultAsync(query.Where(x => x.AreaId == areaId).OrderByDescending(x => x.ServerTime));
             if (entity == null)
             {
                 return null;
